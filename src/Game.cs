@@ -1338,7 +1338,7 @@ public class Game : MonoBehaviour{
 			Form.AddField ("adj", 2 * 60 * 60);
 			int Value = (Settings.DeviceID.Length + 2) * (Settings.DeviceID.Length + 6) * (Settings.DeviceID.Length + 1) * 60 * 60 * 2;
 			Form.AddField ("vcode", Value.ToString());
-			var GetItCredited = new WWW("http://evbebex.com/System/Fiend/veckIn.php", Form);
+			var GetItCredited = new WWW(Settings.Server + "Fiend/veckIn.php", Form);
 			Saver.Set("LastCheckIn", Saver.GetDate("LastCheckIn").AddHours(-2).ToString());
 			SecondsElapsed = (float)(DateTime.Now - Saver.GetDate("LastCheckIn")).TotalSeconds;
 			Saver.Save();
