@@ -192,7 +192,8 @@ namespace UnityEngine {
 			TheRoutine.Wait = TheRoutine.Body.Current;
 			TheRoutine.Frame = Time.frameCount;
 			var Seconds = TheRoutine.Wait as WaitForSeconds;
-			TheRoutine.Until = Seconds == null ? 0 : Time.time + Seconds.Seconds - 0.0001f;
+			var Request = TheRoutine.Wait as WWW;
+			TheRoutine.Until = Seconds != null ? Time.time + Seconds.Seconds - 0.0001f : Request != null ? Request.DoneAt : 0;
 		}
 
 		// One frame of the player loop, run by the host.

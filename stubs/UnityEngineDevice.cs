@@ -116,12 +116,13 @@ namespace UnityEngine {
 		public void AddField (string fieldName, int value) { AddField(fieldName, value.ToString()); }
 	}
 
-	// A real HTTP request; it is done when made, so a coroutine that yields it goes on next frame.
+	// A real HTTP request, made at once; the stand-in network hands its reply on a second of game time later.
 	public class WWW {
 		static HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+		internal float DoneAt = Time.time + 1;
 		public string text = string.Empty;
 		public string error;
-		public bool isDone = true;
+		public bool isDone { get { return Time.time >= DoneAt; } }
 
 		public WWW (string url) : this(url, null) {}
 		public WWW (string url, WWWForm form) {

@@ -13,6 +13,7 @@ namespace RangeTests {
 		public Fresh () {
 			System.Environment.SetEnvironmentVariable("PLAYERPREFS", Path.Combine(Path.GetTempPath(), "range-tests-prefs.txt"));
 			PlayerPrefs.DeleteAll();
+			SystemInfo.deviceUniqueIdentifier = System.Guid.NewGuid().ToString();
 		}
 
 		protected void Start (params string[] Commands) {
