@@ -14,6 +14,7 @@ namespace RangeTests {
 			System.Environment.SetEnvironmentVariable("PLAYERPREFS", Path.Combine(Path.GetTempPath(), "range-tests-prefs.txt"));
 			PlayerPrefs.DeleteAll();
 			SystemInfo.deviceUniqueIdentifier = System.Guid.NewGuid().ToString();
+			WebCamTexture.devices = new[] { new WebCamDevice { name = "Stand-in camera" } };
 		}
 
 		protected void Start (params string[] Commands) {
