@@ -38,7 +38,6 @@ public static class Player {
 	// The scene as Unity loads it: the camera with its behaviours, and every public field of Game filled
 	public static Game Scene () {
 		UnityEngine.Object.ResetScene();
-		Game.HasCamera = false;
 		Printed.Clear();
 		Settings.Server = Server.Start();
 		Input.gyro.attitude = Quaternion.Euler(24, 0, 0); // the phone held a little tilted down

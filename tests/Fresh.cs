@@ -13,6 +13,8 @@ namespace RangeTests {
 		public Fresh () {
 			System.Environment.SetEnvironmentVariable("PLAYERPREFS", Path.Combine(Path.GetTempPath(), "range-tests-prefs.txt"));
 			PlayerPrefs.DeleteAll();
+			Game.HasCamera = false;
+			Game.LastFire = 0;
 			SystemInfo.deviceUniqueIdentifier = System.Guid.NewGuid().ToString();
 			WebCamTexture.devices = new[] { new WebCamDevice { name = "Stand-in camera" } };
 		}
