@@ -1340,7 +1340,7 @@ public class Game : MonoBehaviour{
 			Form.AddField ("vcode", Value.ToString());
 			var GetItCredited = new WWW(Settings.Server + "Fiend/veckIn.php", Form);
 			Saver.Set("LastCheckIn", Saver.GetDate("LastCheckIn").AddHours(-2).ToString());
-			SecondsElapsed = (float)(DateTime.Now - Saver.GetDate("LastCheckIn")).TotalSeconds;
+			SecondsElapsed = (float)(DateTime.Now - Saver.GetDate("LastCheckIn")).TotalSeconds - Time.time + TimeTime;
 			Saver.Save();
 			
 			// You have +2 hours to check in!

@@ -33,6 +33,7 @@ namespace RangeTests {
 		// A new user through the tutorial, holding the revolver of locker 0
 		protected void AfterTutorial () {
 			Start("wait 12", "tap PopupOK", "tap Days", "wait 8", "tap PopupOK", "tap 0", "tap PopupOK", "tap 0", "tap PopupOK");
+			TheGame.transform.position = new Vector3(0, 0, 0);
 		}
 	}
 }
