@@ -139,6 +139,7 @@ namespace UnityEngine {
 	public class LocalUser {
 		public string userName = string.Empty;
 		public bool authenticated;
+		internal Dictionary<string, long> Boards = new Dictionary<string, long>();
 		public void Authenticate (Action<bool> callback) {
 			userName = Environment.UserName;
 			authenticated = true;
@@ -149,15 +150,14 @@ namespace UnityEngine {
 	// The sign-in and leaderboard service: signs in the machine's user and keeps each board's best.
 	public static class Social {
 		public static LocalUser localUser = new LocalUser();
-		static Dictionary<string, long> Boards = new Dictionary<string, long>();
 		public static void ReportScore (long score, string board, Action<bool> callback) {
 			long Best;
-			if (!Boards.TryGetValue(board, out Best) || score > Best) Boards[board] = score;
+			if (!localUser.Boards.TryGetValue(board, out Best) || score > Best) localUser.Boards[board] = score;
 			callback(true);
 		}
 		public static void ReportProgress (string achievementID, double progress, Action<bool> callback) { callback(true); }
 		public static void ShowLeaderboardUI () {
-			foreach (var Board in Boards) Console.WriteLine("Leaderboard " + Board.Key + ": " + Board.Value);
+			foreach (var Board in localUser.Boards) Console.WriteLine("Leaderboard " + Board.Key + ": " + Board.Value);
 		}
 	}
 }

@@ -15,6 +15,7 @@ namespace RangeTests {
 			PlayerPrefs.DeleteAll();
 			Game.HasCamera = false;
 			Game.LastFire = 0;
+			Social.localUser = new LocalUser();
 			SystemInfo.deviceUniqueIdentifier = System.Guid.NewGuid().ToString();
 			WebCamTexture.devices = new[] { new WebCamDevice { name = "Stand-in camera" } };
 		}
@@ -25,6 +26,15 @@ namespace RangeTests {
 		}
 
 		protected string Do (params string[] Commands) { return string.Concat(Commands.Select(Player.Do)); }
+
+		// What the stand-ins print (share addresses, vibration, leaderboards) while the commands run
+		protected string Printed (params string[] Commands) {
+			var Before = System.Console.Out;
+			var Output = new StringWriter();
+			System.Console.SetOut(Output);
+			try { Do(Commands); } finally { System.Console.SetOut(Before); }
+			return Output.ToString();
+		}
 
 		protected static string Text (string Name) { return ((GUIText)Game.Menu.Get(Name)).text; }
 
