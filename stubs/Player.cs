@@ -156,6 +156,7 @@ public static class Player {
 			if (Gui == null && Mesh == null) continue;
 			string Text = null, Last;
 			if (Each.activeInHierarchy && (Gui != null ? Gui.enabled : Each.GetComponent<Renderer>().enabled)) Text = Gui != null ? Gui.text : Mesh.text;
+			if (Text == null && Mesh != null) continue; // a blinking world text is not new each time it shows
 			Printed.TryGetValue(Each, out Last);
 			if (!string.IsNullOrEmpty(Text) && Text != Last) Output.Append(Each.name + ": " + Text.Replace("\n", " / ") + "\n");
 			Printed[Each] = Text;

@@ -9,9 +9,9 @@ using System.Net.Http;
 
 namespace UnityEngine {
 
-	public enum ScreenOrientation { LandscapeLeft, LandscapeRight }
+	public enum ScreenOrientation { LandscapeLeft }
 	public enum RuntimePlatform { Android, IPhonePlayer }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended }
 
 	public static class Screen {
 		public static int width = 1334;

@@ -47,7 +47,7 @@ namespace RangeTests {
 			TheGame.SwapGun(0);
 			Do("tap Multi", "tap Multi", "wait 4", "turn 2");
 			RaycastHit Hit;
-			Assert.True(Physics.Raycast(TheGame.transform.position, TheGame.transform.forward, out Hit));
+			Assert.True(Physics.Raycast(TheGame.transform.position, TheGame.transform.rotation * new Vector3(0, 0, 1), out Hit));
 			Assert.Equal("2", Hit.collider.gameObject.name);
 			Do("tap Popup1", "swipe 300 0");
 			Assert.True(Gyro.Swiped.x != 0);
