@@ -138,11 +138,12 @@ public class Menus : MonoBehaviour, IStoreListener {
 	public virtual void CheckButtons () {
 		SelectedButton = string.Empty;
 		bool Blocked = Groups["Popup"].activeSelf || FullMenus.Any(Name => Groups[Name].activeSelf);
-		Touches = Input.touches.Select(Touch => new CustomTouch { position = Touch.position, phase = Touch.phase,
-			OnMenu = Blocked || ButtonAt(Touch.position) != null }).ToArray();
-		foreach (var TheTouch in Touches) {
-			var Name = TheTouch.phase == TouchPhase.Ended ? ButtonAt(TheTouch.position) : null;
-			if (Name == null) continue;
+		var Names = Input.touches.Select(Touch => ButtonAt(Touch.position)).ToArray();
+		Touches = Input.touches.Select((Touch, i) => new CustomTouch { position = Touch.position, phase = Touch.phase,
+			OnMenu = Blocked || Names[i] != null }).ToArray();
+		for (int i = 0; i < Touches.Length; i++) {
+			var Name = Names[i];
+			if (Name == null || Touches[i].phase != TouchPhase.Ended) continue;
 			SelectedButton = Name;
 			if (Name.StartsWith("Popup")) foreach (var Group in PopupGroups) Hid(Group);
 			else if (Name.EndsWith("Back")) Hid(Name.Substring(0, Name.Length - 4));
