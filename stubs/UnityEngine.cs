@@ -156,7 +156,6 @@ namespace UnityEngine {
 			public MonoBehaviour Owner;
 			public string Name;
 			public IEnumerator Body;
-			public object Wait;
 			public int Frame;
 			public float Until;
 			public bool Done;
@@ -188,10 +187,9 @@ namespace UnityEngine {
 		static void Step (Routine TheRoutine) {
 			if (!TheRoutine.Body.MoveNext()) TheRoutine.Done = true;
 			if (TheRoutine.Done) return;
-			TheRoutine.Wait = TheRoutine.Body.Current;
 			TheRoutine.Frame = Time.frameCount;
-			var Seconds = TheRoutine.Wait as WaitForSeconds;
-			var Request = TheRoutine.Wait as WWW;
+			var Seconds = TheRoutine.Body.Current as WaitForSeconds;
+			var Request = TheRoutine.Body.Current as WWW;
 			TheRoutine.Until = Seconds != null ? Time.time + Seconds.Seconds - 0.0001f : Request != null ? Request.DoneAt : 0;
 		}
 
