@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.Purchasing;
 using System;
+using System.Globalization;
 
 [System.Serializable]
 
@@ -672,13 +673,13 @@ public class Game : MonoBehaviour{
 		var ActionChunks = System.Text.RegularExpressions.Regex.Split(Menus.MatchActionOpp, ",,");
 		for (int i = 0; i < ActionChunks.Length; i++) {
 			var Action = ActionChunks[i].ToString().Split(","[0]);
-			yield return new WaitForSeconds(float.Parse((string)Action[0]));
+			yield return new WaitForSeconds(float.Parse((string)Action[0], CultureInfo.InvariantCulture));
 			StartCoroutine (((Guns)GetComponent(typeof(Guns))).OpponentFire(Action[1].ToString() + "," + Action[2].ToString() + "," + Action[3].ToString()));
 		}
 		while (true) {
 			for (int i = 1; i < ActionChunks.Length; i++) {
 				var Action = ActionChunks[i].ToString().Split(","[0]);
-				yield return new WaitForSeconds(float.Parse((string)Action[0]));
+				yield return new WaitForSeconds(float.Parse((string)Action[0], CultureInfo.InvariantCulture));
 				StartCoroutine (((Guns)GetComponent(typeof(Guns))).OpponentFire(Action[1].ToString() + "," + Action[2].ToString() + "," + Action[3].ToString()));
 			}
 			yield return null;
@@ -910,17 +911,17 @@ public class Game : MonoBehaviour{
 	
 		if (Menus.MatchAction != string.Empty) Menus.AppendMatchAction(",,");
 		
-		var X = (Mathf.Round(Destination.x * 10) / 10).ToString("F1");
-		var Y = (Mathf.Round(Destination.y * 10) / 10).ToString("F1");
-		var Z = (Mathf.Round(Destination.z * 10) / 10).ToString("F1");
+		var X = (Mathf.Round(Destination.x * 10) / 10).ToString("F1", CultureInfo.InvariantCulture);
+		var Y = (Mathf.Round(Destination.y * 10) / 10).ToString("F1", CultureInfo.InvariantCulture);
+		var Z = (Mathf.Round(Destination.z * 10) / 10).ToString("F1", CultureInfo.InvariantCulture);
 		
-		if (Mathf.Round(Destination.x * 10) / 10 == Mathf.Round(Destination.x)) X = Mathf.Round(Destination.x).ToString("F0");
-		if (Mathf.Round(Destination.y * 10) / 10 == Mathf.Round(Destination.y)) Y = Mathf.Round(Destination.y).ToString("F0");
-		if (Mathf.Round(Destination.z * 10) / 10 == Mathf.Round(Destination.z)) Z = Mathf.Round(Destination.z).ToString("F0");
+		if (Mathf.Round(Destination.x * 10) / 10 == Mathf.Round(Destination.x)) X = Mathf.Round(Destination.x).ToString("F0", CultureInfo.InvariantCulture);
+		if (Mathf.Round(Destination.y * 10) / 10 == Mathf.Round(Destination.y)) Y = Mathf.Round(Destination.y).ToString("F0", CultureInfo.InvariantCulture);
+		if (Mathf.Round(Destination.z * 10) / 10 == Mathf.Round(Destination.z)) Z = Mathf.Round(Destination.z).ToString("F0", CultureInfo.InvariantCulture);
 		
 		var Ending = X + "," + Y + "," + Z;
-		var Interval = (Time.time - LastFire).ToString("F2");
-		if (Mathf.Round((Time.time - LastFire) * 10)/10 == Mathf.Round((Time.time - LastFire) * 100)/100) Interval = (Time.time - LastFire).ToString("F1");
+		var Interval = (Time.time - LastFire).ToString("F2", CultureInfo.InvariantCulture);
+		if (Mathf.Round((Time.time - LastFire) * 10)/10 == Mathf.Round((Time.time - LastFire) * 100)/100) Interval = (Time.time - LastFire).ToString("F1", CultureInfo.InvariantCulture);
 		if (Interval.Substring(0, 1) == "0") Interval = Interval.Substring(1, Interval.Length - 1);
 		Menus.AppendMatchAction(Interval + "," + Ending);
 		
@@ -1271,6 +1272,7 @@ public class Game : MonoBehaviour{
 		if (Days >= 2) Menu.Achievement("futureStar", 100);
 		
 		UnlockLockers();
+		IsCheckinIn = false;
 	}
 	
 	public virtual void AddedFriends (int TotalFriends) {

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 
 public class GunClass {
@@ -48,7 +49,7 @@ public class Guns : MonoBehaviour {
 			new GameObject("MuzzleFlash").transform.parent = Held.transform;
 			Held.SetActive(false);
 			AllGuns[i] = new GunClass { Name = Bits[0], Requirement = int.Parse(Bits[1]), MaxAmmo = int.Parse(Bits[2]),
-				Accuracy = float.Parse(Bits[3]), Fire = new AudioClip { name = Bits[0] }, Held = Held };
+				Accuracy = float.Parse(Bits[3], CultureInfo.InvariantCulture), Fire = new AudioClip { name = Bits[0] }, Held = Held };
 		}
 	}
 
@@ -141,7 +142,7 @@ public class Guns : MonoBehaviour {
 	public virtual IEnumerator OpponentFire (string Destination) {
 		if (!AllowOpponentFire) yield break;
 		var Bits = Destination.Split(',');
-		var Point = new Vector3(float.Parse(Bits[0]), float.Parse(Bits[1]), float.Parse(Bits[2]));
+		var Point = new Vector3(float.Parse(Bits[0], CultureInfo.InvariantCulture), float.Parse(Bits[1], CultureInfo.InvariantCulture), float.Parse(Bits[2], CultureInfo.InvariantCulture));
 		OppGunSource.PlayOneShot(OppGunSource.clip, 1);
 		var Bullet = new BulletInfo();
 		Physics.Raycast(OpponentBulletPosition, Point - OpponentBulletPosition, out Bullet.RayHit);

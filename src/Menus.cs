@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Heyzap;
 using UnityEngine;
@@ -77,7 +78,7 @@ public class Menus : MonoBehaviour, IStoreListener {
 			}
 			var Item = new GameObject(Bits[1]);
 			Item.transform.parent = Groups[Bits[0]].transform;
-			Item.transform.position = new Vector3(float.Parse(Bits[3]), float.Parse(Bits[4]), 0);
+			Item.transform.position = new Vector3(float.Parse(Bits[3], CultureInfo.InvariantCulture), float.Parse(Bits[4], CultureInfo.InvariantCulture), 0);
 			GUIElement Element;
 			if (char.ToUpper(Bits[2][0]) == 'T') {
 				Element = Item.AddComponent<GUIText>();
@@ -86,7 +87,7 @@ public class Menus : MonoBehaviour, IStoreListener {
 				Element = Item.AddComponent<GUITexture>();
 				((GUITexture)Element).texture = (Texture2D)Resources.Load(Bits[1] + Settings.Suffix);
 			}
-			Element.pixelInset = new Rect(0, 0, float.Parse(Bits[5]) * Screen.width, float.Parse(Bits[6]) * Screen.height);
+			Element.pixelInset = new Rect(0, 0, float.Parse(Bits[5], CultureInfo.InvariantCulture) * Screen.width, float.Parse(Bits[6], CultureInfo.InvariantCulture) * Screen.height);
 			if (Bits[2] == "B") Buttons.Add(Bits[1]);
 			if (char.IsLower(Bits[2][0])) Item.SetActive(false);
 			Elements[Bits[1]] = Element;

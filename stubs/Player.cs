@@ -7,6 +7,7 @@
 // After each command it prints every shown text that changed, as `name: text`. End of input quits, saving PlayerPrefs.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -133,7 +134,7 @@ public static class Player {
 			Frame(Point, TouchPhase.Ended);
 			Wait(0.5f);
 		} else if (Words[0] == "swipe" && Words.Length == 3) {
-			var Drag = new Vector2(float.Parse(Words[1]), float.Parse(Words[2]));
+			var Drag = new Vector2(float.Parse(Words[1], CultureInfo.InvariantCulture), float.Parse(Words[2], CultureInfo.InvariantCulture));
 			Frame(Centre, TouchPhase.Began);
 			for (int i = 1; i <= 6; i++) Frame(new Vector2(Centre.x + Drag.x * i / 6, Centre.y + Drag.y * i / 6), TouchPhase.Moved);
 			Frame(new Vector2(Centre.x + Drag.x, Centre.y + Drag.y), TouchPhase.Ended);
@@ -142,7 +143,7 @@ public static class Player {
 			var Wanted = Quaternion.LookRotation(Named.transform.position - TheGame.transform.position);
 			Input.gyro.attitude = Quaternion.Euler(Gyro.TiltOffset, 0, 0) * Quaternion.Inverse(Quaternion.Euler(Gyro.Swiped.y, Gyro.Swiped.x, 0)) * Wanted;
 			Wait(0.5f);
-		} else if (Words[0] == "wait" && Words.Length == 2) Wait(float.Parse(Words[1]));
+		} else if (Words[0] == "wait" && Words.Length == 2) Wait(float.Parse(Words[1], CultureInfo.InvariantCulture));
 		else return "Commands: tap [NAME], swipe DX DY, turn NAME, wait SECONDS\n";
 		return Changes();
 	}

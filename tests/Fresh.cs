@@ -13,6 +13,7 @@ namespace RangeTests {
 		public Fresh () {
 			System.Environment.SetEnvironmentVariable("PLAYERPREFS", Path.Combine(Path.GetTempPath(), "range-tests-prefs.txt"));
 			PlayerPrefs.DeleteAll();
+			System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 			Game.HasCamera = false;
 			Game.LastFire = 0;
 			Social.localUser = new LocalUser();

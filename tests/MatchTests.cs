@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,11 @@ namespace RangeTests {
 
 		[Fact]
 		public void SimulatedMatchPlaysToItsGameOver () {
+			// On a device whose locale writes decimals with a comma
+			var Comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			Comma.NumberFormat.NumberDecimalSeparator = ",";
+			Comma.NumberFormat.NumberGroupSeparator = ".";
+			CultureInfo.CurrentCulture = Comma;
 			Begin();
 			Assert.Equal(-1, Menus.GameMode);
 			Assert.True(Menus.IsSim);
@@ -27,6 +33,7 @@ namespace RangeTests {
 			Do("wait 4", "turn 1", "tap");
 			Assert.Equal("1", Text("ScoreFontYou"));
 			Assert.Equal("+1", Text("PointFont1"));
+			Assert.Equal(4, Menus.MatchAction.Split(',').Length);
 			Do("wait 40");
 			Assert.True(Shown("GameOverNames"));
 			Assert.NotEqual("0", Text("ScoreFontOpp"));
