@@ -151,7 +151,6 @@ public class Game : MonoBehaviour{
 
 	public virtual void Start () {
 	
-		bool True = true;
 		Menu = (Menus)GetComponent (typeof(Menus));
 		ScoreFontYou = (GUIText)Menu.Get("ScoreFontYou");
 		ScoreFontOpp = (GUIText)Menu.Get("ScoreFontOpp");
@@ -170,7 +169,7 @@ public class Game : MonoBehaviour{
 		Factor = 4;
 		
 		if (WebCamTexture.devices != null) if (WebCamTexture.devices.Length > 0) HasCamera = true;
-		if (HasCamera == True) {
+		if (HasCamera == true) {
 			var cam= WebCamTexture.devices[0].name;
 			webCamTexture = new WebCamTexture(cam, Screen.width / Factor, Screen.height / Factor, FPS);
 			WebcamRes = new Vector2(webCamTexture.width, webCamTexture.height);
@@ -284,8 +283,6 @@ public class Game : MonoBehaviour{
 	
 	public virtual void Update () {
 	
-		bool True = true;
-		
 		Menu.CheckButtons();
 		
 		if (Menus.GameMode == 0) {
@@ -360,11 +357,11 @@ public class Game : MonoBehaviour{
 								}
 								else if (name == "More") Menu.Sho("More"); // Sign - More
 							}
-						} else if (CheckLockedStatus(int.Parse(hit.transform.gameObject.name)) == True) {
+						} else if (CheckLockedStatus(int.Parse(hit.transform.gameObject.name)) == true) {
 							int Index = int.Parse(hit.transform.gameObject.name);
 							if (hit.transform.Find("Door").transform.localEulerAngles.y <= 10) {
 								// Open Locker
-								if (FirstLaunch == True) TutorialState++;
+								if (FirstLaunch == true) TutorialState++;
 								StartCoroutine(OpenLockerLeft(hit.transform.Find("Door")));
 								Menus.EffectsSource.PlayOneShot(Locker, 1);
 								if (Index != 0 && !Saver.GetBoolean("FirstOpen" + Index)) {
@@ -382,7 +379,7 @@ public class Game : MonoBehaviour{
 								if (Index > 28) StartCoroutine(OpenLockerRight(hit.transform.Find("Door2")));
 
 							} else if (Guns.CurrentGun != Index) { // Equip Gun
-								if (FirstLaunch == True) TutorialState++;
+								if (FirstLaunch == true) TutorialState++;
 								SwapGun(Index);
 							}
 							SlowDownScale = 4f;
@@ -409,7 +406,7 @@ public class Game : MonoBehaviour{
 			transform.position = new Vector3(transform.position.x + CameraInc * Time.deltaTime, transform.position.y, transform.position.z); // Swipe
 			transform.position = new Vector3(Mathf.Clamp(transform.position.x, -1, 43.5f), transform.position.y, transform.position.z);
 			
-			if (Gyro.UseGyro == True) {
+			if (Gyro.UseGyro == true) {
 				((Gyro)GetComponent(typeof(Gyro))).UpdateGyro();
 			}
 			
@@ -435,7 +432,7 @@ public class Game : MonoBehaviour{
 			((Guns)GetComponent(typeof(Guns))).UpdateGun ();
 			
 			// Webcam Position
-			if (HasCamera == True && webCamTexture.isPlaying == True) {
+			if (HasCamera == true && webCamTexture.isPlaying == true) {
 				WebcamRes = new Vector2(webCamTexture.width, webCamTexture.height);
 				if (WebcamRes.x < 150 || WebcamRes.y < 150) ThePlane.SetActive(false);
 				else {
@@ -488,11 +485,11 @@ public class Game : MonoBehaviour{
 					var SpecAverage = new Color(SR / 4, SG / 4, SB / 4);
 					DiffuseColor = Color.Lerp(DiffuseColor, new Color(Average, Average, Average), Time.deltaTime * 10);
 					SpecColor = Color.Lerp(SpecColor, SpecAverage, Time.deltaTime * 10);
-					if (Guns.IsFlashing == True) Mat.color = new Color (0.8f, 0.78f, 0.71f);
+					if (Guns.IsFlashing == true) Mat.color = new Color (0.8f, 0.78f, 0.71f);
 					else Mat.color = DiffuseColor;
 					
 					// Golden Revolver
-					if (GoldenRevolver == True && Guns.CurrentGun == 0) Mat.color = new Color(Mat.color.r, Mat.color.g, 0, Mat.color.a);
+					if (GoldenRevolver == true && Guns.CurrentGun == 0) Mat.color = new Color(Mat.color.r, Mat.color.g, 0, Mat.color.a);
 					
 					Mat.SetColor("_SpecColor", SpecColor);
 				}
@@ -878,8 +875,6 @@ public class Game : MonoBehaviour{
 	
 	public virtual void SwapGun (int LockerIndex) {
 		
-		bool True = true;
-		
 		if (Guns.CurrentGun >= 0) {
 			GunsStationary[Guns.CurrentGun].GetComponent<Renderer>().enabled = true;
 			GunsStationary[Guns.CurrentGun].GetComponent<Renderer>().sharedMaterial.shader = BumpedShader;
@@ -893,7 +888,7 @@ public class Game : MonoBehaviour{
 		Mat = GunsStationary[Guns.CurrentGun].GetComponent<Renderer>().sharedMaterial;
 		Mat.shader = SpecularShader;
 		
-		if (GoldenRevolver == True && Guns.CurrentGun == 0) Mat.color = new Color(1, 1, 0);
+		if (GoldenRevolver == true && Guns.CurrentGun == 0) Mat.color = new Color(1, 1, 0);
 		
 	}
 	
@@ -929,16 +924,15 @@ public class Game : MonoBehaviour{
 	}
 	
 	public virtual void GunsHit (BulletInfo Bullet) {
-		bool True = true;
 		GameObject Victim = null;
 		if (Bullet.RayHit.collider != null) Victim = Bullet.RayHit.collider.gameObject;
 		
 		// Stats
 		if (Bullet.RayHit.collider == null) {
-			if (Bullet.WasYou == True) Misses++;
+			if (Bullet.WasYou == true) Misses++;
 			else MissesOpp++;
 		} else {
-			if (Bullet.WasYou == True) Makes++;
+			if (Bullet.WasYou == true) Makes++;
 			else MakesOpp++;
 		}
 		
@@ -962,7 +956,7 @@ public class Game : MonoBehaviour{
 		
 		TargetsLeft--;
 		
-		if (Bullet.WasYou == True) YouScore(int.Parse(Victim.name));
+		if (Bullet.WasYou == true) YouScore(int.Parse(Victim.name));
 		else if (Menus.IsSim) OpponentScore(Victim.name); // Online games work with another call to OpponentScore()
 		
 		if (TargetsLeft == 0 && !Menus.GameEnded) {
@@ -1028,8 +1022,6 @@ public class Game : MonoBehaviour{
 	
 	public virtual void UnlockLockers () {
 		
-		bool True = true;
-		
 		PocketPistolsUnlocked = 0;
 		HandgunsUnlocked = 0;
 		SpecialsUnlocked = 0;
@@ -1037,7 +1029,7 @@ public class Game : MonoBehaviour{
 		SuperRiflesUnlocked = 0;
 		ArmsOfGodUnlocked = 0;
 		
-		for (int i = 0; i < Lockers.Length; i++) if (CheckLockedStatus(i) == True) Lockers[i].transform.Find("Door/Lock").gameObject.SetActive(false);
+		for (int i = 0; i < Lockers.Length; i++) if (CheckLockedStatus(i) == true) Lockers[i].transform.Find("Door/Lock").gameObject.SetActive(false);
 		
 		TypePocketPistolText.text = Loc.L("Pocket Pistols") + ":  " + PocketPistolsUnlocked + "/5";
 		TypeHandgunsText.text = Loc.L("Handguns") + ":  " + HandgunsUnlocked + "/7";
@@ -1076,7 +1068,6 @@ public class Game : MonoBehaviour{
 	
 	public virtual IEnumerator LockerHoverCheck () {
 		
-		bool True = true;
 		RaycastHit LockerRayHit = new RaycastHit();
 		Collider HitCollider = null;
 		Collider LastHitCollider = null;
@@ -1109,7 +1100,7 @@ public class Game : MonoBehaviour{
 						GunStats.transform.localPosition = new Vector3(GunStats.transform.localPosition.x, -0.836f, GunStats.transform.localPosition.z);
 					}
 					
-					if (CheckLockedStatus(LockerIndex) == True) {
+					if (CheckLockedStatus(LockerIndex) == true) {
 						GunName.text = Guns.AllGuns[LockerIndex].Name;
 						GunName.gameObject.GetComponent<Renderer>().sharedMaterial.color = new Color(1,1,1,0.57f);
 					} else {
@@ -1351,8 +1342,6 @@ public class Game : MonoBehaviour{
 
 	public virtual void CompletePurchase (string message) {
 		
-		bool True = true;
-		
 		var Amount = 0;
 		if (message == "days5" || message == "com.evbebex.guncollector.days5managed") Amount = 5;
 		if (message == "days75" || message == "com.evbebex.guncollector.days75managed") Amount = 75;
@@ -1360,7 +1349,7 @@ public class Game : MonoBehaviour{
 		else if (message == "proPack" || message == "propack" || message == "com.evbebex.guncollector.propackmanaged") {
 			Amount = 365;
 			GoldenRevolver = true;
-			if (GoldenRevolver == True && Guns.CurrentGun == 0) Mat.color = new Color(1, 1, 0);
+			if (GoldenRevolver == true && Guns.CurrentGun == 0) Mat.color = new Color(1, 1, 0);
 			Saver.Set("Friends", 10);
 			FriendText.text = (Saver.Get("Friends"));
 			Saver.Set("Shares", 10);
