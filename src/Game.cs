@@ -387,13 +387,13 @@ public class Game : MonoBehaviour{
 						} else if (!FirstLaunch) {
 							int Index = int.Parse(hit.transform.gameObject.name);
 							if (Index == 12) {
-								Menu.Popup(Loc.L("Not enough shares"), Loc.L("MoreShares_1") + " " + Guns.AllGuns[int.Parse(hit.transform.gameObject.name)].Requirement + " "
+								Menu.Popup(Loc.L("Not enough shares"), Loc.L("MoreShares_1") + " " + Guns.AllGuns[Index].Requirement + " "
 								+ Loc.L("MoreShares_2"));
 							} else if (Index == 13) {
-								Menu.Popup2(Loc.L("Not enough friends"), Loc.L("MoreFriends_1") + " " + Guns.AllGuns[int.Parse(hit.transform.gameObject.name)].Requirement + " "
+								Menu.Popup2(Loc.L("Not enough friends"), Loc.L("MoreFriends_1") + " " + Guns.AllGuns[Index].Requirement + " "
 								+ Loc.L("MoreFriends_2"), "-2");
 							} else {
-								Menu.Popup2(Loc.L("Time required"), Loc.L("MoreTime_1") + " " + Guns.AllGuns[int.Parse(hit.transform.gameObject.name)].Requirement + ". "
+								Menu.Popup2(Loc.L("Time required"), Loc.L("MoreTime_1") + " " + Guns.AllGuns[Index].Requirement + ". "
 																									+ Loc.L("MoreTime_2"), "-1");
 							}
 						}
@@ -669,15 +669,15 @@ public class Game : MonoBehaviour{
 	public virtual IEnumerator SimMatch () {
 		var ActionChunks = System.Text.RegularExpressions.Regex.Split(Menus.MatchActionOpp, ",,");
 		for (int i = 0; i < ActionChunks.Length; i++) {
-			var Action = ActionChunks[i].ToString().Split(","[0]);
-			yield return new WaitForSeconds(float.Parse((string)Action[0], CultureInfo.InvariantCulture));
-			StartCoroutine (((Guns)GetComponent(typeof(Guns))).OpponentFire(Action[1].ToString() + "," + Action[2].ToString() + "," + Action[3].ToString()));
+			var Action = ActionChunks[i].Split(',');
+			yield return new WaitForSeconds(float.Parse(Action[0], CultureInfo.InvariantCulture));
+			StartCoroutine (((Guns)GetComponent(typeof(Guns))).OpponentFire(Action[1] + "," + Action[2] + "," + Action[3]));
 		}
 		while (true) {
 			for (int i = 1; i < ActionChunks.Length; i++) {
-				var Action = ActionChunks[i].ToString().Split(","[0]);
-				yield return new WaitForSeconds(float.Parse((string)Action[0], CultureInfo.InvariantCulture));
-				StartCoroutine (((Guns)GetComponent(typeof(Guns))).OpponentFire(Action[1].ToString() + "," + Action[2].ToString() + "," + Action[3].ToString()));
+				var Action = ActionChunks[i].Split(',');
+				yield return new WaitForSeconds(float.Parse(Action[0], CultureInfo.InvariantCulture));
+				StartCoroutine (((Guns)GetComponent(typeof(Guns))).OpponentFire(Action[1] + "," + Action[2] + "," + Action[3]));
 			}
 			yield return null;
 		}
@@ -1180,7 +1180,7 @@ public class Game : MonoBehaviour{
 				if (!IsCheckinIn) DayCountdownText.text = Loc.L("Tap to check in").ToUpper();
 				else DayCountdownText.text = Loc.L("Verifying").ToUpper() + "...";
 				DayCountdownText.gameObject.GetComponent<Renderer>().enabled = !DayCountdownText.gameObject.GetComponent<Renderer>().enabled;
-				yield return new WaitForSeconds((float)0.5);
+				yield return new WaitForSeconds(0.5f);
 			} else {
 				int hours = (int) (SecondsRemaining / 3600);
 			 	int minutes = (int)((SecondsRemaining % 3600) / 60);
@@ -1217,7 +1217,7 @@ public class Game : MonoBehaviour{
 			MultipleCheckIn(missingCheckInsNumber);
 		} else if (dataCode == 4 && data.Length > 1) //we have new friends!! wee!!!
 		{
-			Saver.Set("code", data[1].ToString());
+			Saver.Set("code", data[1]);
 			AddedFriends(int.Parse(data[2]));
 			((GUIText)Menu.Get("FriendMyBoxCode").GetComponent(typeof(GUIText))).text = Saver.Get("code");
 		}
@@ -1351,7 +1351,7 @@ public class Game : MonoBehaviour{
 			GoldenRevolver = true;
 			if (GoldenRevolver == true && Guns.CurrentGun == 0) Mat.color = new Color(1, 1, 0);
 			Saver.Set("Friends", 10);
-			FriendText.text = (Saver.Get("Friends"));
+			FriendText.text = Saver.Get("Friends");
 			Saver.Set("Shares", 10);
 			Shares = Saver.GetInt("Shares");
 			Saver.Set("GoldenRevolver", true);
