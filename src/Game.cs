@@ -71,7 +71,7 @@ public class Game : MonoBehaviour{
 	
 	private bool GoldenRevolver;
 	
-	private bool IsCheckinIn;
+	private bool IsCheckingIn;
 	
 	// Tutorial
 	private int TutorialState;
@@ -104,7 +104,7 @@ public class Game : MonoBehaviour{
 	private int Shares;
 	private float SecondsElapsed;
 	private float SecondsRemaining;
-	private float TimeTime;
+	private float CheckInTime;
 	
 	public GameObject ThePlane;
 	private Material Mat;
@@ -320,7 +320,7 @@ public class Game : MonoBehaviour{
 										* (Settings.DeviceID.Length + 6) * (Settings.DeviceID.Length + 1);
 										StartCoroutine(Menu.CallScript("Fiend/checkIn.php?tag=" + Settings.DeviceID +
 										                               "&vcode=" + checkInCode, CheckinSuccess, CheckinFailure));
-										IsCheckinIn = true;
+										IsCheckingIn = true;
 									}
 								}
 							}
@@ -331,7 +331,7 @@ public class Game : MonoBehaviour{
 									if (Guns.CurrentGun < 0) Menu.Popup(Loc.L("No gun"), Loc.L("ChooseGunInstructions"));
 									else {
 										if (Menus.PlayerName != string.Empty) {
-											if (Menus.RealtimeMultiplayer()) Menu.Sho("Match"); // ios or gamecenter connected
+											if (Menus.RealtimeMultiplayer()) Menu.Show("Match"); // ios or gamecenter connected
 											else StartCoroutine(Menu.FindMatch(1)); // play sim - no gamecenter on ios7, no wifi on android or gamecenter disconnected
 										} else Menu.Login(); // launch login menu
 										Menus.EffectsSource.PlayOneShot(ButtonSound, 0.4f);
@@ -348,14 +348,14 @@ public class Game : MonoBehaviour{
 									Menu.Popup2(Loc.L("Vibration"), Loc.L("UseVibration"), "-9999");
 								}
 								else if (name == "Friends") {
-									Menu.Sho("Friend");
+									Menu.Show("Friend");
 									Menus.EffectsSource.PlayOneShot(ButtonSound, 0.4f);
 								}
 								else if (name == "User") {
 									Menus.EffectsSource.PlayOneShot(ButtonSound, 0.4f);
-									Menu.Sho("User");
+									Menu.Show("User");
 								}
-								else if (name == "More") Menu.Sho("More"); // Sign - More
+								else if (name == "More") Menu.Show("More"); // Sign - More
 							}
 						} else if (CheckLockedStatus(int.Parse(hit.transform.gameObject.name)) == true) {
 							int Index = int.Parse(hit.transform.gameObject.name);
@@ -567,16 +567,16 @@ public class Game : MonoBehaviour{
 			
 			TimerFont.text = "40.00";
 			
-			Menu.Sho("Guns");
+			Menu.Show("Guns");
 			if (Mode == -2) { // Practice
-				Menu.Sho("Pause");
+				Menu.Show("Pause");
 				if (!HasCamera && !ShootingEnvironment.activeInHierarchy) {
 					ShootingEnvironment.SetActive(true);
 					((Camera)GetComponent(typeof(Camera))).fieldOfView = 60;
 				}
 				
 			} else if (Mode == -1 || Mode == 1) { // Simulation or Match
-				Menu.Sho("Score");
+				Menu.Show("Score");
 				
 				// Track Some Stuff
 				Menus.Score("gamesPlayed");
@@ -609,7 +609,7 @@ public class Game : MonoBehaviour{
 					Targets[i].gameObject.SetActive(true);
 				}
 				
-				Menu.Sho("Countdown");
+				Menu.Show("Countdown");
 				var Countdowns = new GUITexture[3];
 				Countdowns[0] = (GUITexture)Menu.Get("Countdown3");
 				Countdowns[1] = (GUITexture)Menu.Get("Countdown2");
@@ -632,8 +632,8 @@ public class Game : MonoBehaviour{
 			}
 			
 			Guns.AllowFireReload = true;
-			Menu.Sho("Crosshair");
-			Menu.Sho("Reload");
+			Menu.Show("Crosshair");
+			Menu.Show("Reload");
 			
 			if (Saver.GetBoolean("Disclaimer") == false) Menu.Popup1(Loc.L("Warning"), Loc.L("Disclaimer"), "Disclaimer", Loc.L("Agree"));
 		}
@@ -685,9 +685,9 @@ public class Game : MonoBehaviour{
 	
 	public virtual IEnumerator GameOver () {
 	
-		Menu.Hid("ALL");
-		Menu.Sho("GameOver");
-		Menu.Sho("GameOverShare");
+		Menu.Hide("ALL");
+		Menu.Show("GameOver");
+		Menu.Show("GameOverShare");
 		Menus.GameEnded = true;
 		StartCoroutine(Menu.ReportYourSimData());
 		
@@ -701,7 +701,7 @@ public class Game : MonoBehaviour{
 		
 		StopCoroutine ("SimMatch");
 		if (ScoreYou > ScoreOpp) { // Victory
-			Menu.Sho("GameOverVictory");
+			Menu.Show("GameOverVictory");
 			Menus.HighScore("highScore", ScoreYou);
 			
 			// Track some shit
@@ -727,8 +727,8 @@ public class Game : MonoBehaviour{
 				Menu.Achievement("beatFriend3", FriendWins * 1f / 50 * 100);
 			}
 		}
-		else if (ScoreYou == ScoreOpp) Menu.Sho("GameOverDraw"); // Draw
-		else Menu.Sho("GameOverDefeat"); // Defeat
+		else if (ScoreYou == ScoreOpp) Menu.Show("GameOverDraw"); // Draw
+		else Menu.Show("GameOverDefeat"); // Defeat
 		
 		// Exp
 		var PerformanceBonus = (int)(ScoreYou * 2.2f);
@@ -756,7 +756,7 @@ public class Game : MonoBehaviour{
 			if (HasShared == false) {
 				if (Menus.SelectedButton == "GameOverShareTwitter" || Menus.SelectedButton == "GameOverShareFacebook") {
 					HasShared = true;
-					Menu.Hid("GameOverShare");
+					Menu.Hide("GameOverShare");
 					if (Menus.SelectedButton == "GameOverShareFacebook") Menu.ShareFacebook("http://evbebex.com/" + App.EvbebexURL + "/");
 					else if (Menus.SelectedButton == "GameOverShareTwitter") Menu.ShareTwitter("I scored " + ScoreYou + " in Gun Fiend: the augmented reality gun collecting app for iOS and Android! http://evbebex.com/" + App.EvbebexURL + "/");
 					
@@ -893,7 +893,7 @@ public class Game : MonoBehaviour{
 	}
 	
 	public virtual void AddCurrency (int Amount) { // Checkin, ad, etc
-		TimeTime -= Amount * 60 * 60;
+		CheckInTime -= Amount * 60 * 60;
 		Saver.Set("LastCheckIn", Saver.GetDate("LastCheckIn").AddSeconds(-Amount * 60 * 60).ToString());
 		Saver.Save();
 	}
@@ -965,9 +965,9 @@ public class Game : MonoBehaviour{
 		}
 	}
 	
-	public virtual IEnumerator DestroyShatterPieces (Transform asdf) {
+	public virtual IEnumerator DestroyShatterPieces (Transform Piece) {
 		yield return new WaitForSeconds(2);
-		asdf.gameObject.SetActive(false);
+		Piece.gameObject.SetActive(false);
 	}
 	
 	// Locker Functions
@@ -1048,20 +1048,20 @@ public class Game : MonoBehaviour{
 
 	}
 	
-	public virtual IEnumerator OpenLockerLeft (Transform TheLocker) {
+	public virtual IEnumerator OpenLockerLeft (Transform TheDoor) {
 		float Rotation = 0;
 		while (Rotation < 89) {
 			Rotation = Mathf.Lerp(Rotation, 90, 5 * Time.deltaTime);
-			TheLocker.transform.localEulerAngles = new Vector3(0, Rotation, 0);
+			TheDoor.transform.localEulerAngles = new Vector3(0, Rotation, 0);
 			yield return null;
 		}
 	}
 	
-	public virtual IEnumerator OpenLockerRight (Transform TheLocker) {
+	public virtual IEnumerator OpenLockerRight (Transform TheDoor) {
 		float Rotation = 0;
 		while (Rotation > -89) {
 			Rotation = Mathf.Lerp(Rotation, -90, 5 * Time.deltaTime);
-			TheLocker.transform.localEulerAngles = new Vector3(0, Rotation, 0);
+			TheDoor.transform.localEulerAngles = new Vector3(0, Rotation, 0);
 			yield return null;
 		}
 	}
@@ -1143,7 +1143,7 @@ public class Game : MonoBehaviour{
 		var Extra1 = UnityEngine.Random.Range(0 ,20);
 		var Extra2 = UnityEngine.Random.Range(0 ,20);
 		// Checksum : Points + (Extra1 + 2)^2 * (Extra2 + 3)^2
-		var ChecksumString = (int)(Points + Mathf.Pow(Extra1 + 2, 2) * Mathf.Pow(Extra2 + 3, 2));
+		var Checksum = (int)(Points + Mathf.Pow(Extra1 + 2, 2) * Mathf.Pow(Extra2 + 3, 2));
 		
 		if (Menus.GameMode != 0) StartCoroutine (Guns.ShowPoints(Points));
 	}
@@ -1173,11 +1173,11 @@ public class Game : MonoBehaviour{
 	public virtual IEnumerator RunCounter () {
 	
 		while (true) {
-			var StartTime = Time.time - TimeTime;
+			var StartTime = Time.time - CheckInTime;
 			SecondsRemaining = (86400 - SecondsElapsed) - (StartTime);
 			SecondsRemaining = Mathf.Clamp(SecondsRemaining, 0, 99999999);
 			if (SecondsRemaining == 0) {
-				if (!IsCheckinIn) DayCountdownText.text = Loc.L("Tap to check in").ToUpper();
+				if (!IsCheckingIn) DayCountdownText.text = Loc.L("Tap to check in").ToUpper();
 				else DayCountdownText.text = Loc.L("Verifying").ToUpper() + "...";
 				DayCountdownText.gameObject.GetComponent<Renderer>().enabled = !DayCountdownText.gameObject.GetComponent<Renderer>().enabled;
 				yield return new WaitForSeconds(0.5f);
@@ -1231,7 +1231,7 @@ public class Game : MonoBehaviour{
 	
 	public virtual void CheckIn (int Status) {
 		if (Status == 0) {
-			TimeTime = Time.time;
+			CheckInTime = Time.time;
 			Saver.Set("LastCheckIn", DateTime.Now.ToString());
 			SecondsElapsed = (float)(DateTime.Now - Saver.GetDate("LastCheckIn")).TotalSeconds;
 			DayCountdownText.GetComponent<Renderer>().enabled = true;
@@ -1247,12 +1247,12 @@ public class Game : MonoBehaviour{
 		} else if (Status == 1) Menu.Popup(Loc.L("Error"), Loc.L("ServerError") + " " + Loc.L("TryLater"));
 		else if (Status == 2) Menu.Popup(Loc.L("TooSoon"), Loc.L("TooSoonError") + " " + Loc.L("TryLater"));
 		
-		IsCheckinIn = false;
+		IsCheckingIn = false;
 	
 	}
 	
 	public virtual void MultipleCheckIn (int NewCurrentDay) {
-		TimeTime = Time.time;
+		CheckInTime = Time.time;
 		Saver.Set("LastCheckIn", DateTime.Now.ToString());
 		SecondsElapsed = (float)(DateTime.Now - Saver.GetDate("LastCheckIn")).TotalSeconds;
 		DayCountdownText.GetComponent<Renderer>().enabled = true;
@@ -1263,7 +1263,7 @@ public class Game : MonoBehaviour{
 		if (Days >= 2) Menu.Achievement("futureStar", 100);
 		
 		UnlockLockers();
-		IsCheckinIn = false;
+		IsCheckingIn = false;
 	}
 	
 	public virtual void AddedFriends (int TotalFriends) {
@@ -1278,7 +1278,7 @@ public class Game : MonoBehaviour{
 
 	public virtual void OnApplicationPause (bool pause) {
 		if (pause == false) {
-			SecondsElapsed = (float)(DateTime.Now - Saver.GetDate("LastCheckIn")).TotalSeconds - Time.time + TimeTime;
+			SecondsElapsed = (float)(DateTime.Now - Saver.GetDate("LastCheckIn")).TotalSeconds - Time.time + CheckInTime;
 			DayCountdownText.GetComponent<Renderer>().enabled = true;
 		}
 	}
@@ -1289,7 +1289,7 @@ public class Game : MonoBehaviour{
 	}
 
 	public virtual void ShowStore () {
-		Menu.Sho("Store");
+		Menu.Show("Store");
 		if (Saver.GetBoolean("GoldenRevolver") == false) {
 			StoreProPack.color = new Color(StoreProPack.color.r, StoreProPack.color.g, StoreProPack.color.b, 0.5f);
 			StorePricePro.enabled = true;
@@ -1333,7 +1333,7 @@ public class Game : MonoBehaviour{
 			Form.AddField ("vcode", Value.ToString());
 			var GetItCredited = new WWW(Settings.Server + "Fiend/veckIn.php", Form);
 			Saver.Set("LastCheckIn", Saver.GetDate("LastCheckIn").AddHours(-2).ToString());
-			SecondsElapsed = (float)(DateTime.Now - Saver.GetDate("LastCheckIn")).TotalSeconds - Time.time + TimeTime;
+			SecondsElapsed = (float)(DateTime.Now - Saver.GetDate("LastCheckIn")).TotalSeconds - Time.time + CheckInTime;
 			Saver.Save();
 			
 			// You have +2 hours to check in!
@@ -1400,7 +1400,7 @@ public class Game : MonoBehaviour{
 			}
 		} else if (TheName == "PopupTwo1") {
 			if (Menus.PopupInstance == "-1") ShowStore();
-			else if (Menus.PopupInstance == "-2") Menu.Sho ("Friend");
+			else if (Menus.PopupInstance == "-2") Menu.Show ("Friend");
 			else if (Menus.PopupInstance == "-9999") Guns.ToggleVibration(true);
 			else if (Menus.PopupInstance == "Paused") StartCoroutine(Menu.LoadGame (0));
 		} else if (TheName == "PopupTwo2") {
@@ -1419,11 +1419,11 @@ public class Game : MonoBehaviour{
 		}
 		else if (TheName == "MatchQuick") {
 			StartCoroutine(Menu.FindMatch(1));
-			Menu.Hid("Match");
+			Menu.Hide("Match");
 		}
 		else if (TheName == "MatchInvite") {
 			Menu.GameCenterInviteFriend(1);
-			Menu.Hid("Match");
+			Menu.Hide("Match");
 		}
 		else if (TheName == "UserLeaderboards") Menu.ShowLeaderboards();
 		else if (TheName == "UserAchievements") {
@@ -1440,8 +1440,8 @@ public class Game : MonoBehaviour{
 					AchievementDescriptions[i].enabled = false;
 				}
 			}
-			Menu.Sho("Achievements");
-			Menu.Hid("User");
+			Menu.Show("Achievements");
+			Menu.Hide("User");
 		}
 	}
 	

@@ -109,21 +109,21 @@ public class Menus : MonoBehaviour, IStoreListener {
 	// GUI
 	public virtual GUIElement Get (string Name) { return Elements[Name]; }
 
-	public virtual void Sho (string Group) { Groups[Group].SetActive(true); }
+	public virtual void Show (string Group) { Groups[Group].SetActive(true); }
 
-	public virtual void Hid (string Group) {
+	public virtual void Hide (string Group) {
 		if (Group != "ALL") Groups[Group].SetActive(false);
 		else foreach (var Each in Groups.Values) Each.SetActive(false);
 	}
 
 	public virtual void RestartMenus () {
-		Hid("ALL");
+		Hide("ALL");
 		Get("Fade").color = new Color(0, 0, 0, 0);
 	}
 
 	public virtual IEnumerator Fade (float Alpha) {
 		var Cover = Get("Fade");
-		Sho("Fade");
+		Show("Fade");
 		while (Math.Abs(Cover.color.a - Alpha) > 0.01f) {
 			Cover.color = new Color(0, 0, 0, Mathf.Lerp(Cover.color.a, Alpha, Time.deltaTime * 5));
 			yield return null;
@@ -146,8 +146,8 @@ public class Menus : MonoBehaviour, IStoreListener {
 			var Name = Names[i];
 			if (Name == null || Touches[i].phase != TouchPhase.Ended) continue;
 			SelectedButton = Name;
-			if (Name.StartsWith("Popup")) foreach (var Group in PopupGroups) Hid(Group);
-			else if (Name.EndsWith("Back")) Hid(Name.Substring(0, Name.Length - 4));
+			if (Name.StartsWith("Popup")) foreach (var Group in PopupGroups) Hide(Group);
+			else if (Name.EndsWith("Back")) Hide(Name.Substring(0, Name.Length - 4));
 			TheGame.ButtonWasPressed(Name);
 		}
 	}
@@ -157,12 +157,12 @@ public class Menus : MonoBehaviour, IStoreListener {
 	public virtual bool Ended (CustomTouch TheTouch) { return TheTouch.phase == TouchPhase.Ended && !TheTouch.OnMenu; }
 
 	private void ShowPopup (string Title, string Message, string Instance, string Kind) {
-		foreach (var Group in PopupGroups) Hid(Group);
+		foreach (var Group in PopupGroups) Hide(Group);
 		((GUIText)Get("PopupTitle")).text = Title;
 		((GUIText)Get("PopupMessage")).text = BreakText(Message, 40);
 		PopupInstance = Instance;
-		Sho("Popup");
-		Sho(Kind);
+		Show("Popup");
+		Show(Kind);
 	}
 
 	public virtual void Popup (string Title, string Message) { ShowPopup(Title, Message, string.Empty, "PopupOK"); }
@@ -182,7 +182,7 @@ public class Menus : MonoBehaviour, IStoreListener {
 
 	public virtual void PopupShare (string Title, string Message, string Instance) {
 		ShowPopup(Title, Message, Instance, "PopupShare");
-		Sho("PopupOK");
+		Show("PopupOK");
 	}
 
 	public virtual string BreakText (string Text, int Width) {
