@@ -366,11 +366,11 @@ public class Game : MonoBehaviour{
 								Menus.EffectsSource.PlayOneShot(Locker, 1);
 								if (Index != 0 && !Saver.GetBoolean("FirstOpen" + Index)) {
 									if (Shares < 2) {
-										var lasts = Loc.L("Shares");
-										if (Guns.AllGuns[12].Requirement - Shares == 1) lasts = Loc.L("Share");
+										var ShareWord = Loc.L("Shares");
+										if (Guns.AllGuns[12].Requirement - Shares == 1) ShareWord = Loc.L("Share");
 										Menu.PopupShare(Loc.L("Congratulations"), Loc.L("GunUnlocked_1") + " " + Guns.AllGuns[Index].Name +
 										Loc.L("GunUnlocked_2") + ". " + Loc.L("ShareGun_1") + " " +
-										(Guns.AllGuns[12].Requirement - Shares) + "  " + lasts + " " + Loc.L("ShareGun_2"), Index.ToString());
+										(Guns.AllGuns[12].Requirement - Shares) + "  " + ShareWord + " " + Loc.L("ShareGun_2"), Index.ToString());
 									}
 									else Menu.Popup(Loc.L("Congratulations") + "!",
 									Loc.L("GunUnlocked_1") + " " + Guns.AllGuns[Index].Name + Loc.L("GunUnlocked_2") + ".");
@@ -1173,8 +1173,8 @@ public class Game : MonoBehaviour{
 	public virtual IEnumerator RunCounter () {
 	
 		while (true) {
-			var StartTime = Time.time - CheckInTime;
-			SecondsRemaining = (86400 - SecondsElapsed) - (StartTime);
+			var SinceCheckIn = Time.time - CheckInTime;
+			SecondsRemaining = (86400 - SecondsElapsed) - SinceCheckIn;
 			SecondsRemaining = Mathf.Clamp(SecondsRemaining, 0, 99999999);
 			if (SecondsRemaining == 0) {
 				if (!IsCheckingIn) DayCountdownText.text = Loc.L("Tap to check in").ToUpper();
